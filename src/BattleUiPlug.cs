@@ -32,10 +32,8 @@ public class BattleUiPlug : MonoBehaviour
                 for (int i = 0; i != m_LinkObjs.Count; i++)
                 {
                     m_LinkObjs [i].SetActive (true);
-                    // This is inside the loop, so finishCallback fires once per linked object, not
-                    // once in total.
-                    finish = true;
                 }
+                finish = true;
             }
             else if (RunLoad)
             {
