@@ -49,17 +49,28 @@ public class GTHttpWebRequest
 
     public void BeginGetResponse(object state, AsyncCallback onResponse, AsyncCallback onError)
     {
+        Begin(state, delegate
+        {
+            m_Socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+            m_Socket.Connect(m_Uri.Host, m_Uri.Port);
+            string request = "GET " + m_Uri.PathAndQuery + " HTTP/1.1\r\nHost: " + m_Uri.Authority + "\r\n"
+                + (m_Range == null ? "" : "Range: " + m_Range + "\r\n") + "Connection: close\r\n\r\n";
+            m_Socket.Send(Encoding.ASCII.GetBytes(request));
+            ReadHeader();
+        }, onResponse, onError);
+    }
+
+    /// <summary>
+    /// Does the work on a pool thread, then calls onDone, or onError where the work fails.
+    /// </summary>
+    private void Begin(object state, ThreadStart work, AsyncCallback onDone, AsyncCallback onError)
+    {
         AsyncResult result = new AsyncResult(state);
         ThreadPool.QueueUserWorkItem(delegate
         {
             try
             {
-                m_Socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
-                m_Socket.Connect(m_Uri.Host, m_Uri.Port);
-                string request = "GET " + m_Uri.PathAndQuery + " HTTP/1.1\r\nHost: " + m_Uri.Authority + "\r\n"
-                    + (m_Range == null ? "" : "Range: " + m_Range + "\r\n") + "Connection: close\r\n\r\n";
-                m_Socket.Send(Encoding.ASCII.GetBytes(request));
-                ReadHeader();
+                work();
             }
             catch (Exception e)
             {
@@ -67,7 +78,7 @@ public class GTHttpWebRequest
                 onError(result);
                 return;
             }
-            onResponse(result);
+            onDone(result);
         });
     }
 
@@ -129,39 +140,28 @@ public class GTHttpWebRequest
 
     public void BeginReadStream(byte[] buffer, int offset, int count, object state, AsyncCallback onRead, AsyncCallback onError)
     {
-        AsyncResult result = new AsyncResult(state);
-        ThreadPool.QueueUserWorkItem(delegate
+        Begin(state, delegate
         {
-            try
+            if (m_BodyLeft >= 0 && count > m_BodyLeft)
             {
-                if (m_BodyLeft >= 0 && count > m_BodyLeft)
-                {
-                    count = (int)m_BodyLeft;
-                }
-                if (m_BodyCount > 0)
-                {
-                    m_BytesRead = Math.Min(count, m_BodyCount);
-                    Array.Copy(m_Body, m_BodyOffset, buffer, offset, m_BytesRead);
-                    m_BodyOffset += m_BytesRead;
-                    m_BodyCount -= m_BytesRead;
-                }
-                else
-                {
-                    m_BytesRead = count == 0 ? 0 : m_Socket.Receive(buffer, offset, count, SocketFlags.None);
-                }
-                if (m_BodyLeft >= 0)
-                {
-                    m_BodyLeft -= m_BytesRead;
-                }
+                count = (int)m_BodyLeft;
             }
-            catch (Exception e)
+            if (m_BodyCount > 0)
             {
-                GTDebug.LogError("GTHttpWebRequest read error:" + e.Message);
-                onError(result);
-                return;
+                m_BytesRead = Math.Min(count, m_BodyCount);
+                Array.Copy(m_Body, m_BodyOffset, buffer, offset, m_BytesRead);
+                m_BodyOffset += m_BytesRead;
+                m_BodyCount -= m_BytesRead;
             }
-            onRead(result);
-        });
+            else
+            {
+                m_BytesRead = count == 0 ? 0 : m_Socket.Receive(buffer, offset, count, SocketFlags.None);
+            }
+            if (m_BodyLeft >= 0)
+            {
+                m_BodyLeft -= m_BytesRead;
+            }
+        }, onRead, onError);
     }
 
     /// <summary>
