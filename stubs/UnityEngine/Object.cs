@@ -234,15 +234,9 @@ namespace UnityEngine
             copy.transform.CopyPlacement(transform);
             for (int i = 1; i < m_Components.Count; i++)
             {
-                Component c = (Component)Activator.CreateInstance(m_Components[i].GetType(), true);
-                for (Type t = c.GetType(); t != typeof(Component); t = t.BaseType)
-                {
-                    foreach (System.Reflection.FieldInfo f in t.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
-                    {
-                        f.SetValue(c, f.GetValue(m_Components[i]));
-                    }
-                }
+                Component c = (Component)Instantiate(m_Components[i]);
                 c.m_GameObject = copy;
+                c.m_Awoken = c.m_Started = false;
                 copy.m_Components.Add(c);
             }
             foreach (Transform child in transform.m_Children.ToArray())
