@@ -132,18 +132,17 @@ namespace UnityEngine
         ARGB32 = 5
     }
 
+    /// <summary>
+    /// Nothing is drawn, so the pixels are not kept.
+    /// </summary>
     public class Texture2D : Texture
     {
-        private Color[] m_Pixels;
-
         public Texture2D(int width, int height, TextureFormat format, bool mipmap)
         {
-            m_Pixels = new Color[width * height];
         }
 
         public void SetPixels(Color[] colors)
         {
-            colors.CopyTo(m_Pixels, 0);
         }
 
         public void Apply()
