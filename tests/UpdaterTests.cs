@@ -88,8 +88,15 @@ public class UpdaterTests : IDisposable
                 }
                 bool version = context.Request.Url.AbsolutePath == "/def/res_update.php";
                 byte[] body = Encoding.UTF8.GetBytes(version ? answers[Math.Min(asked++, answers.Length - 1)] : "ok");
-                context.Response.OutputStream.Write(body, 0, body.Length);
-                context.Response.Close();
+                try
+                {
+                    context.Response.OutputStream.Write(body, 0, body.Length);
+                    context.Response.Close();
+                }
+                catch (Exception)
+                {
+                    // the example ended, or the test stopped, before the answer to a user action
+                }
             }
         });
     }

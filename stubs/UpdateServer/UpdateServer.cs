@@ -85,7 +85,14 @@ public class UpdateServer
         catch (Exception e)
         {
             Console.Error.WriteLine(path + ": " + e.Message);
-            Send(context.Response, 400, Encoding.UTF8.GetBytes(e.Message), 0, -1);
+            try
+            {
+                Send(context.Response, 400, Encoding.UTF8.GetBytes(e.Message), 0, -1);
+            }
+            catch (Exception)
+            {
+                // the client left, or the server stopped, before the answer
+            }
         }
     }
 
