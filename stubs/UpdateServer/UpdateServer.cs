@@ -85,14 +85,7 @@ public class UpdateServer
         catch (Exception e)
         {
             Console.Error.WriteLine(path + ": " + e.Message);
-            try
-            {
-                Send(context.Response, 400, Encoding.UTF8.GetBytes(e.Message), 0, -1);
-            }
-            catch (Exception)
-            {
-                // the client left, or the server stopped, before the answer
-            }
+            Send(context.Response, 400, Encoding.UTF8.GetBytes(e.Message), 0, -1);
         }
     }
 
@@ -182,9 +175,16 @@ public class UpdateServer
         {
             count = data.Length;
         }
-        response.StatusCode = status;
-        response.ContentLength64 = count;
-        response.OutputStream.Write(data, offset, count);
-        response.Close();
+        try
+        {
+            response.StatusCode = status;
+            response.ContentLength64 = count;
+            response.OutputStream.Write(data, offset, count);
+            response.Close();
+        }
+        catch (Exception)
+        {
+            // the client left, or the server stopped, before the answer
+        }
     }
 }
