@@ -45,6 +45,11 @@ public class Example
         Application.dataPath = package;
         Application.streamingAssetsPath = "jar:file://" + package + "!/assets";
         Application.persistentDataPath = Option("data", null);
+        // The engine makes the player's data folder before any script runs.
+        if (Application.persistentDataPath != string.Empty)
+        {
+            Directory.CreateDirectory(Application.persistentDataPath);
+        }
         Screen.width = 1136;
         Screen.height = 640;
         try
