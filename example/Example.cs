@@ -166,6 +166,8 @@ public class Example
                 button.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
                 button.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
                 button.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
+                // A dialog that shows again by the next frame counts as a new one.
+                dialogFrames = 0;
             }
             Thread.Sleep(1000 / 60);
         }

@@ -101,6 +101,7 @@ public class GTLogoAndUpdater : MonoBehaviour
 
     private bool m_error = false;
     private bool m_error_download = false;
+    private bool m_error_extract = false;
     private bool m_retry = false;
     private bool m_update = false;
     private bool m_update_program = false;
@@ -736,7 +737,7 @@ public class GTLogoAndUpdater : MonoBehaviour
         UpdateProgress(100);
         UpdateLabel(string.Empty);
 
-        ExtractFilesTime = Time.time - ExtractFilesTime;
+        ExtractFilesTime = Time.realtimeSinceStartup - time;
         UserActionUploader.uploadAction(UserActionUploader.Action.ExtractEnd);
     }
 
@@ -748,6 +749,7 @@ public class GTLogoAndUpdater : MonoBehaviour
         if (!mallocResult1)
         {
             UnityEngine.Debug.LogError("can't malloc memery");
+            m_error_extract = true;
             yield break;
         }
 
@@ -757,6 +759,7 @@ public class GTLogoAndUpdater : MonoBehaviour
         {
             UnityEngine.Debug.LogError(string.Format("open zip archive : {0} failed!", path));
             FreeUnZipBuffer();
+            m_error_extract = true;
             yield break;
         }
 
@@ -765,6 +768,7 @@ public class GTLogoAndUpdater : MonoBehaviour
             UnityEngine.Debug.LogError(string.Format("goto first file failed!"));
             CloseZipArchive(zip);
             FreeUnZipBuffer();
+            m_error_extract = true;
             yield break;
         }
 
@@ -1126,7 +1130,7 @@ public class GTLogoAndUpdater : MonoBehaviour
                 catch(Exception e)
                 {
                     GTDebug.LogError("GTLogoAndUpdater::DeleteDirectory child error="+e.ToString()+
-                        ",path="+diLevel.ToString());
+                        ",path="+diChild2.FullName);
                 }
             } 
             try
@@ -1136,7 +1140,7 @@ public class GTLogoAndUpdater : MonoBehaviour
             catch(Exception e)
             {
                  GTDebug.LogError("GTLogoAndUpdater::DeleteDirectory error="+e.ToString()+
-                        ",path="+diLevel.ToString());
+                        ",path="+diChild.FullName);
             }
         }
       }
@@ -1411,6 +1415,12 @@ public class GTLogoAndUpdater : MonoBehaviour
         string path = GTResourceManagerBase.GetExtPath() + "/" + version + ".zip";
         GTDebug.Log("OnOneFileDone:" + path);
         yield return StartCoroutine(ExtractResPackage(path));
+        if (m_error_extract)
+        {
+            m_error_extract = false;
+            m_error_download = true;
+            yield break;
+        }
         m_res_version = version;
         WriteResVersion(m_res_version);
 
@@ -1615,8 +1625,15 @@ public class GTLogoAndUpdater : MonoBehaviour
         
         if (m_retry)
         {
-            m_update = false;
-            m_to_download_ok = true;
+            m_retry = false;
+            if (m_update)
+            {
+                DownloadPackage(m_downloading_index);
+            }
+            else
+            {
+                StartCoroutine(RequestVersion());
+            }
         }
         else
         {

@@ -42,7 +42,8 @@ public class GTUIEventDispatcher : MonoBehaviour {
         onDrag = sour.onDrag;
         onDragEnd = sour.onDragEnd;
         target = sour.target;
-        m_event = sour.m_event;
+        m_event = new Event();
+        m_event.sender = sour.m_event.sender;
         receiver = sour.receiver;
         m_ClickEventListener = new List<EventCallback>(sour.m_ClickEventListener);
         m_DragEventListener = new List<EventCallback>(sour.m_DragEventListener);

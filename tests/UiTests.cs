@@ -88,6 +88,8 @@ public class UiTests : SceneTest
         Assert.Equal(1, heard);
         Assert.Same(added, m_AtWindow.last.self);
         Assert.Same(m_Dispatcher.gameObject, m_AtWindow.last.sender);
+        m_Dispatcher.gameObject.SendMessage("OnClick");
+        Assert.Same(m_Dispatcher, m_AtWindow.last.self);
     }
 
     [Fact]

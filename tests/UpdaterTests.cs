@@ -187,12 +187,14 @@ public class UpdaterTests : IDisposable
     }
 
     [Fact]
-    public void ServerErrorShowsTheRetryDialogAndItsButtonGoesIntoTheGame()
+    public void ServerErrorShowsTheRetryDialogAndItsButtonAsksAgain()
     {
+        Scripted("{\"result\":1,\"error\":\"busy\"}", NoUpdate);
         string output;
-        Assert.Equal(0, Run("\n", out output, "--version", "1.7.8.1"));
+        Assert.Equal(0, Run("\n", out output));
         Assert.Contains("[label_3] 连接服务器失败，请重试。", output);
         Assert.Contains("[label_button_beauty] 重试", output);
+        Assert.Equal(2, m_Requests.FindAll(r => r.StartsWith("/def/res_update.php?")).Count);
         Assert.EndsWith("level loaded: defenders\n", output);
     }
 
@@ -208,13 +210,27 @@ public class UpdaterTests : IDisposable
     }
 
     [Fact]
-    public void DownloadErrorShowsTheRetryDialog()
+    public void DownloadErrorShowsTheRetryDialogAndItsButtonDownloadsAgain()
     {
         Scripted("{\"result\":0,\"update\":true,\"update_program\":false,\"update_packages\":{\"1.7.9\":{\"version\":\"1.7.9\","
             + "\"size_update\":10,\"md5_update\":\"0\",\"url_update\":\"http://127.0.0.1:" + DownloaderTests.FreePort() + "/1.7.9.zip\"}}}");
         string output;
-        Assert.Equal(0, Run("\n\n", out output));
+        Assert.Equal(1, Run("\n\n", out output));
         Assert.Contains("[label_3] 下载失败，请检查网络后重试。", output);
+        // The update, the retry, then the retry dialog again once the input has run out.
+        Assert.Equal(3, output.Split("press Enter").Length - 1);
+    }
+
+    [Fact]
+    public void PackageThatCantBeUnpackedIsKeptAndNotCountedAsApplied()
+    {
+        File.WriteAllText(m_Packages + "/1.7.9.zip", "not a zip");
+        string output;
+        Assert.Equal(1, Run("\n\n", out output));
+        Assert.Contains("[label_3] 下载失败，请检查网络后重试。", output);
+        Assert.Equal(3, output.Split("press Enter").Length - 1);
+        Assert.Equal("1.7.8", File.ReadAllText(m_Data + "/res_version.txt"));
+        Assert.True(File.Exists(m_Data + "/1.7.9.zip"));
     }
 
     [Fact]
