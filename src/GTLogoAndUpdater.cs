@@ -6,8 +6,6 @@ using System.Net;
 using System.IO;
 using System.Text;
 using System.Collections.Generic;
-using System.Threading;
-using System.Xml;
 using System.Security.Cryptography.X509Certificates;
 using LitJson;
 
@@ -135,7 +133,7 @@ public class GTLogoAndUpdater : MonoBehaviour
 
     public static float ExtractFilesTime = 0f;
 
-    int appeXamineType = 0;
+    int appExamineType = 0;
     private bool m_ShowIad;
     private float proWidth;
     private bool isGoogle;
@@ -234,7 +232,6 @@ public class GTLogoAndUpdater : MonoBehaviour
 
     private IEnumerator Start()
     {
-        XmlDocument doc = null;
         Camera uicamera = transform.GetComponentInChildren<Camera>();
         if (uicamera != null)
         {
@@ -285,9 +282,9 @@ public class GTLogoAndUpdater : MonoBehaviour
             UnityEngine.Debug.LogError("LVL is null");
         }
         
-        AssetBundleHolder Holder = new AssetBundleHolder();
-        yield return StartCoroutine(loadLocalAssetBundleAsyn(Holder));
-        AssetBundle assetBundle = Holder.assetBundle;
+        AssetBundleHolder holder = new AssetBundleHolder();
+        yield return StartCoroutine(loadLocalAssetBundleAsyn(holder));
+        AssetBundle assetBundle = holder.assetBundle;
         if(assetBundle != null)
         {
             TextAsset asset = assetBundle.LoadAsset<TextAsset>("Localization.txt");
@@ -405,13 +402,12 @@ public class GTLogoAndUpdater : MonoBehaviour
 
         Debug.Log("Unity Start()6");
 
-        AssetBundleHolder ho = new AssetBundleHolder();
-        yield return StartCoroutine(loadFontAssetBundleAsyn(ho));
-        assetBundle = ho.assetBundle;
+        AssetBundleHolder fontBundleHolder = new AssetBundleHolder();
+        yield return StartCoroutine(loadFontAssetBundleAsyn(fontBundleHolder));
+        assetBundle = fontBundleHolder.assetBundle;
         if(assetBundle != null)
         {
-            UnityEngine.Object ob = assetBundle.LoadAsset("shared fonts.prefab");
-            GameObject fontHolderObj = ob as GameObject;
+            GameObject fontHolderObj = assetBundle.LoadAsset("shared fonts.prefab") as GameObject;
             if(fontHolderObj != null)
             {
                 SharedObjects fontHolder = fontHolderObj.GetComponent<SharedObjects>();
@@ -427,14 +423,14 @@ public class GTLogoAndUpdater : MonoBehaviour
                         int len = sceneLabels.Length;
                         for(int index = 0; index != len;++index)
                         {
-                            UILabel la = sceneLabels[index];
-                            if(la.gameObject.name.Contains("beauty"))
+                            UILabel label = sceneLabels[index];
+                            if(label.gameObject.name.Contains("beauty"))
                             {
-                                la.trueTypeFont = beautyFont;
+                                label.trueTypeFont = beautyFont;
                             }
                             else
                             {
-                                la.trueTypeFont = normalFont;
+                                label.trueTypeFont = normalFont;
                             }
                         }
                     }
@@ -444,7 +440,7 @@ public class GTLogoAndUpdater : MonoBehaviour
             assetBundle.Unload(false);
         }
 
-        base.StartCoroutine(playLogoCg());
+        StartCoroutine(playLogoCg());
     }
 
 
@@ -474,7 +470,7 @@ public class GTLogoAndUpdater : MonoBehaviour
 
     private IEnumerator playLogoCg()
     {
-        setScreenSolution ();
+        setScreenResolution ();
 
         yield return new WaitForEndOfFrame();
         yield return new WaitForEndOfFrame();
@@ -582,8 +578,8 @@ public class GTLogoAndUpdater : MonoBehaviour
         ZSInterface.Dispatch("zipStart", new string[] { });
 
         int unZipBufflen = 512 * 1024 * 4;
-        bool mallocResult1 = MallocUnZipBuffer(unZipBufflen);
-        if (!mallocResult1)
+        bool mallocResult = MallocUnZipBuffer(unZipBufflen);
+        if (!mallocResult)
         {
             UnityEngine.Debug.LogError("can't malloc memery");
             yield break;
@@ -591,7 +587,7 @@ public class GTLogoAndUpdater : MonoBehaviour
 
         IntPtr zip = OpenZipArchive(apk);
 
-        if (zip == (IntPtr)0)
+        if (zip == IntPtr.Zero)
         {
             UnityEngine.Debug.LogError(string.Format("open zip archive : {0} failed!", apk));
             FreeUnZipBuffer();
@@ -611,9 +607,9 @@ public class GTLogoAndUpdater : MonoBehaviour
 
         ulong filenum = 0;
         ulong filepos = 0;
-        ulong extraSize = 0;
-        ulong extraSizeAll = 0;
-        IntPtr filepath = (IntPtr)0;
+        ulong extractSize = 0;
+        ulong extractSizeAll = 0;
+        IntPtr filepath = IntPtr.Zero;
         List<ZipFileData> filelist = new List<ZipFileData>();
         int count = 0;
         bool findnext = true;
@@ -622,14 +618,14 @@ public class GTLogoAndUpdater : MonoBehaviour
         {
             if (!IsCurrentFileNameStartWith(zip, asset_bin_filter) && !IsCurrentFileNameStartWith(zip, asset_inter_assetbundle_filter) && !IsCurrentFileNameStartWith(zip, asset_version) && IsCurrentFileNameStartWith(zip, root))
             {
-                if (GetCurrentFileInfoInZipArchive(zip, ref filepath, ref extraSize, ref filenum, ref filepos))
+                if (GetCurrentFileInfoInZipArchive(zip, ref filepath, ref extractSize, ref filenum, ref filepos))
                 {
                     string filename = Marshal.PtrToStringAnsi(filepath);
                     UnityEngine.Debug.LogError(filename);
-                    if (!isUsingObb || extraSize < 100 * 1024 * 1024 || Path.GetExtension(filename).ToLower() != ".pak")
+                    if (!isUsingObb || extractSize < 100 * 1024 * 1024 || Path.GetExtension(filename).ToLower() != ".pak")
                     {
                         count++;
-                        extraSizeAll += extraSize;
+                        extractSizeAll += extractSize;
                         ZipFileData data = new ZipFileData();
                         data.filename = filename;
                         data.filenum = (int)filenum;
@@ -641,7 +637,7 @@ public class GTLogoAndUpdater : MonoBehaviour
             findnext = GotoNextFileInZipArchive(zip);
         }
 
-        extraSize = 0;
+        extractSize = 0;
         float updateTime = Time.realtimeSinceStartup;
         foreach (var item in filelist)
         {
@@ -661,8 +657,8 @@ public class GTLogoAndUpdater : MonoBehaviour
 
                 if (BeginUnCompress(zip, output))
                 {
-                    int extra = UnCompress(zip);
-                    if (extra == -1)
+                    int extracted = UnCompress(zip);
+                    if (extracted == -1)
                     {
                         nomore_memory = true;
 
@@ -682,14 +678,14 @@ public class GTLogoAndUpdater : MonoBehaviour
                         }
                     }
 
-                    while (extra != 0)
+                    while (extracted != 0)
                     {
-                        if (extra > 0)
+                        if (extracted > 0)
                         {
-                            extraSize += (ulong)extra;
+                            extractSize += (ulong)extracted;
                         }
-                        extra = UnCompress(zip);
-                        if (extra == -1)
+                        extracted = UnCompress(zip);
+                        if (extracted == -1)
                         {
                             nomore_memory = true;
 
@@ -710,7 +706,7 @@ public class GTLogoAndUpdater : MonoBehaviour
                         if (Time.realtimeSinceStartup - updateTime >= m_update_delay)
                         {
                             updateTime = Time.realtimeSinceStartup;
-                            UpdateProgress((int)((float)extraSize / (float)extraSizeAll * 100f));
+                            UpdateProgress((int)((float)extractSize / (float)extractSizeAll * 100f));
                             yield return 0;
                         }
                     }
@@ -745,8 +741,8 @@ public class GTLogoAndUpdater : MonoBehaviour
     {
         string output_dir = GTResourceManagerBase.GetExtPath();
         int unZipBufflen = 512 * 1024 * 4;
-        bool mallocResult1 = MallocUnZipBuffer(unZipBufflen);
-        if (!mallocResult1)
+        bool mallocResult = MallocUnZipBuffer(unZipBufflen);
+        if (!mallocResult)
         {
             UnityEngine.Debug.LogError("can't malloc memery");
             m_error_extract = true;
@@ -755,7 +751,7 @@ public class GTLogoAndUpdater : MonoBehaviour
 
         IntPtr zip = OpenZipArchive(path);
 
-        if (zip == (IntPtr)0)
+        if (zip == IntPtr.Zero)
         {
             UnityEngine.Debug.LogError(string.Format("open zip archive : {0} failed!", path));
             FreeUnZipBuffer();
@@ -779,18 +775,18 @@ public class GTLogoAndUpdater : MonoBehaviour
 
         ulong filenum = 0;
         ulong filepos = 0;
-        ulong extraSize = 0;
-        ulong extraSizeAll = 0;
-        IntPtr filepath = (IntPtr)0;
+        ulong extractSize = 0;
+        ulong extractSizeAll = 0;
+        IntPtr filepath = IntPtr.Zero;
         List<ZipFileData> filelist = new List<ZipFileData>();
         int count = 0;
         bool findnext = true;
         while (findnext)
         {
-            if (GetCurrentFileInfoInZipArchive(zip, ref filepath, ref extraSize, ref filenum, ref filepos))
+            if (GetCurrentFileInfoInZipArchive(zip, ref filepath, ref extractSize, ref filenum, ref filepos))
             {
                 count++;
-                extraSizeAll += extraSize;
+                extractSizeAll += extractSize;
                 ZipFileData data = new ZipFileData();
                 data.filename = Marshal.PtrToStringAnsi(filepath);
                 data.filenum = (int)filenum;
@@ -800,7 +796,7 @@ public class GTLogoAndUpdater : MonoBehaviour
             findnext = GotoNextFileInZipArchive(zip);
         }
 
-        extraSize = 0;
+        extractSize = 0;
         float updateTime = Time.realtimeSinceStartup;
         foreach (var item in filelist)
         {
@@ -821,8 +817,8 @@ public class GTLogoAndUpdater : MonoBehaviour
 
                 if (BeginUnCompress(zip, output))
                 {
-                    int extra = UnCompress(zip);
-                    if (extra == -1)
+                    int extracted = UnCompress(zip);
+                    if (extracted == -1)
                     {
                         nomore_memory = true;
                         m_dialog_label_title.gameObject.SetActive(false);
@@ -841,14 +837,14 @@ public class GTLogoAndUpdater : MonoBehaviour
                         }
                     }
 
-                    while (extra != 0)
+                    while (extracted != 0)
                     {
-                        if (extra > 0)
+                        if (extracted > 0)
                         {
-                            extraSize += (ulong)extra;
+                            extractSize += (ulong)extracted;
                         }
-                        extra = UnCompress(zip);
-                        if (extra == -1)
+                        extracted = UnCompress(zip);
+                        if (extracted == -1)
                         {
                             nomore_memory = true;
 
@@ -869,7 +865,7 @@ public class GTLogoAndUpdater : MonoBehaviour
                         if (Time.realtimeSinceStartup - updateTime >= m_update_delay)
                         {
                             updateTime = Time.realtimeSinceStartup;
-                            UpdateProgress((int)((float)extraSize / (float)extraSizeAll * 100f));
+                            UpdateProgress((int)((float)extractSize / (float)extractSizeAll * 100f));
                             yield return 0;
                         }
                     }
@@ -956,8 +952,7 @@ public class GTLogoAndUpdater : MonoBehaviour
         //安卓宣传包，渠道号Sdk_yingyongbao
         if (ZSInterface.getChannel() == "Sdk_yingyongbao")
         {
-            string server = "yingyongbao135";
-            return server;
+            return "yingyongbao135";
         }
 
         if (ZSInterface.isIosFeiLiuAppStore())
@@ -966,19 +961,16 @@ public class GTLogoAndUpdater : MonoBehaviour
             if(Hosts.appstorePackType == Hosts.AppStorePackType.One)
             {
 
-                string server = "AppStoreOne150";
-                return server;
+                return "AppStoreOne150";
 
             }else if(Hosts.appstorePackType == Hosts.AppStorePackType.Two)
             {
 
-                string server = "AppStoreTwo140";
-                return server;
+                return "AppStoreTwo140";
             }
             else
             {
-                string server = "AppStore140";
-                return server;
+                return "AppStore140";
             }
             
         }
@@ -1070,11 +1062,11 @@ public class GTLogoAndUpdater : MonoBehaviour
         if (result.Keys.Contains("judge"))
         {
             string judge = result["judge"].ToString();
-            appeXamineType = int.Parse(judge);
+            appExamineType = int.Parse(judge);
         }
         else
         {
-            appeXamineType = 0;
+            appExamineType = 0;
         }
 
         m_update = (bool)result["update"];
@@ -1117,30 +1109,30 @@ public class GTLogoAndUpdater : MonoBehaviour
 
     private void DeleteDirectory(string path)
     {
-        DirectoryInfo diChild = new DirectoryInfo(path);
-        if(diChild.Exists)
+        DirectoryInfo dir = new DirectoryInfo(path);
+        if(dir.Exists)
         {
-            DirectoryInfo[] diLevel = diChild.GetDirectories ();
-            foreach(DirectoryInfo diChild2 in diLevel)
+            DirectoryInfo[] children = dir.GetDirectories ();
+            foreach(DirectoryInfo child in children)
             {
                 try
                 {
-                    diChild2.Delete(true);
+                    child.Delete(true);
                 }
                 catch(Exception e)
                 {
                     GTDebug.LogError("GTLogoAndUpdater::DeleteDirectory child error="+e.ToString()+
-                        ",path="+diChild2.FullName);
+                        ",path="+child.FullName);
                 }
             } 
             try
             {
-                diChild.Delete(true);
+                dir.Delete(true);
             }
             catch(Exception e)
             {
                  GTDebug.LogError("GTLogoAndUpdater::DeleteDirectory error="+e.ToString()+
-                        ",path="+diChild.FullName);
+                        ",path="+dir.FullName);
             }
         }
       }
@@ -1268,14 +1260,14 @@ public class GTLogoAndUpdater : MonoBehaviour
                 m_logo_cover.alpha = 1f;
 
                 m_BlackFrame = 0;
-                setScreenSolution();
+                setScreenResolution();
             }
         }
     }
 
     private int m_BlackFrame = -1;
 
-    void setScreenSolution()
+    void setScreenResolution()
     {
         float scale = ScreenResolution.setResolution();
         m_panel_update.transform.localScale = new Vector3(scale, scale, scale);
@@ -1384,15 +1376,10 @@ public class GTLogoAndUpdater : MonoBehaviour
 
     private void OnFileWrite(GTFileDownloader.FileInfos info)
     {
-        Monitor.Enter(m_lock);
-        try
+        lock (m_lock)
         {
             m_file_size_wrote = info.size_wrote;
             m_file_size = info.size;
-        }
-        finally
-        {
-            Monitor.Exit(m_lock);
         }
     }
 
@@ -1458,8 +1445,7 @@ public class GTLogoAndUpdater : MonoBehaviour
         {
             return;
         }
-        Monitor.Enter(m_lock);
-        try
+        lock (m_lock)
         {
             if (m_file_size >= 0 && m_file_size_wrote >= 0)
             {
@@ -1506,10 +1492,6 @@ public class GTLogoAndUpdater : MonoBehaviour
                 m_file_size_wrote = -1;
 
             }
-        }
-        finally
-        {
-            Monitor.Exit(m_lock);
         }
     }
 
@@ -1595,13 +1577,11 @@ public class GTLogoAndUpdater : MonoBehaviour
     {
         if (e.press_is_down)
         {
-            Texture2D texture = Resources.Load<Texture2D>("ui/update/button_press");
-            m_dialog_button.mainTexture = texture;
+            m_dialog_button.mainTexture = Resources.Load<Texture2D>("ui/update/button_press");
         }
         else
         {
-            Texture2D texture = Resources.Load<Texture2D>("ui/update/button");
-            m_dialog_button.mainTexture = texture;
+            m_dialog_button.mainTexture = Resources.Load<Texture2D>("ui/update/button");
         }
     }
 
@@ -1642,12 +1622,12 @@ public class GTLogoAndUpdater : MonoBehaviour
         }
     }
 
-    int fram = 0;
+    int frame = 0;
     void Update()
     {
         if (m_to_logo_fade_out)
         {
-            if (fram < 2) fram++;
+            if (frame < 2) frame++;
             else
             {
                 m_update_cover.gameObject.SetActive(false);
@@ -1656,7 +1636,7 @@ public class GTLogoAndUpdater : MonoBehaviour
 
                 OnShowUpdate();
                 m_to_logo_fade_out = false;
-                fram = 0;
+                frame = 0;
             }
         }
 
@@ -1701,7 +1681,7 @@ public class GTLogoAndUpdater : MonoBehaviour
             {
                 m_update = false;
             }
-            if (appeXamineType == 1)
+            if (appExamineType == 1)
             {
                 Debug.Log("jump update!!!!");
                 m_update = false;
