@@ -75,7 +75,7 @@ public class GTFileDownloader
     private static readonly int BUFFER_SIZE = 2048;
 
 	[DllImport(LIBNAME , CallingConvention = CallingConvention.Cdecl)]
-	private static extern string MD5_file(string size);
+	private static extern string MD5_file(string path);
 	
 
     public static void Request(string url,int begin,int end,OnResponseRead readCallback,OnDownloadComplete completeCallback,OnError errorCallback,object userData)
@@ -154,25 +154,24 @@ public class GTFileDownloader
             }
             else if (!string.IsNullOrEmpty(sizeStr) && sizeStr.StartsWith("bytes"))
             {
-                int len_b0_Index = sizeStr.IndexOf(' ');
-                int len_f0_Index = sizeStr.IndexOf('-');
-                int len_order_Index = sizeStr.IndexOf('/');
+                int spaceIndex = sizeStr.IndexOf(' ');
+                int dashIndex = sizeStr.IndexOf('-');
+                int slashIndex = sizeStr.IndexOf('/');
                 // If a space, '-' or '/' is missing, the request just closes with no callback.
-                if (len_b0_Index >= 0 && len_f0_Index >= 0 && len_order_Index >= 0)
+                if (spaceIndex >= 0 && dashIndex >= 0 && slashIndex >= 0)
                 {
-                    string str_len_b = sizeStr.Substring(len_b0_Index + 1, len_f0_Index - len_b0_Index - 1);
-                    string str_len_f = sizeStr.Substring(len_f0_Index + 1, len_order_Index - len_f0_Index - 1);
-                    string str_len_all = sizeStr.Substring(len_order_Index + 1);
+                    string str_begin = sizeStr.Substring(spaceIndex + 1, dashIndex - spaceIndex - 1);
+                    string str_end = sizeStr.Substring(dashIndex + 1, slashIndex - dashIndex - 1);
+                    string str_filesize = sizeStr.Substring(slashIndex + 1);
 
-                    int begin = Convert.ToInt32(str_len_b);
-                    int end = Convert.ToInt32(str_len_f);
-                    int filesize = Convert.ToInt32(str_len_all);
+                    int begin = Convert.ToInt32(str_begin);
+                    int end = Convert.ToInt32(str_end);
+                    int filesize = Convert.ToInt32(str_filesize);
 
                     if(begin == 0 && end == 0)
                     {
                         // A reply of "bytes 0-0/N" re-requests 0..N, e.g. 0..5000.
-                        int bb = filesize;
-                        Request(state.url, 0, bb, state.readCallback, state.completeCallback, state.errorCallback, state.userData);
+                        Request(state.url, 0, filesize, state.readCallback, state.completeCallback, state.errorCallback, state.userData);
                     }
                     else
                     {
@@ -280,9 +279,7 @@ public class GTFileDownloader
 
     public static string Md5File(string path)
     {
-		string ret = MD5_file(path);
-
-        return ret;
+		return MD5_file(path);
     }
     
     public static void DonwloadFileToPath(string url,string path,int size,string md5,OnFileWrite write_callback,OnFileDownloadComplete callback,OnFileDownloadError error_callback)
@@ -339,7 +336,7 @@ public class GTFileDownloader
             {
                 // Moves the finished temp into place and calls itself again to verify the MD5
                 // through the existing-file branch.
-                System.IO.File.Move(tempPath, path);
+                File.Move(tempPath, path);
 				DonwloadFileToPath(url,path,size,md5,write_callback,callback,info.error_callback);
                 return;
             }
@@ -355,8 +352,8 @@ public class GTFileDownloader
             info.size_wrote = begin;
            
         }
-        Request(url, begin, end, new OnResponseRead(OnDonwloadFileRead), 
-            new OnDownloadComplete(OnDonwloadFileComplete), new OnError(OnDonwloadFileError), info);
+        Request(url, begin, end, new OnResponseRead(OnDownloadFileRead), 
+            new OnDownloadComplete(OnDownloadFileComplete), new OnError(OnDownloadFileError), info);
     }
 
     /// <summary>
@@ -365,7 +362,7 @@ public class GTFileDownloader
     /// </summary>
     private static FileStream m_file_opened;
 
-    private static void OnDonwloadFileRead(RequestState state, int size)
+    private static void OnDownloadFileRead(RequestState state, int size)
     {
         FileInfos info = (FileInfos)state.userData;
         string tempPath = new FileInfo(info.path).DirectoryName + "/" + info.md5 + ".temp";
@@ -392,7 +389,7 @@ public class GTFileDownloader
         }
     }
 
-    private static void OnDonwloadFileComplete(RequestState state)
+    private static void OnDownloadFileComplete(RequestState state)
     {
         
         CloseFileTemp();
@@ -404,7 +401,7 @@ public class GTFileDownloader
         DonwloadFileToPath(info.url, info.path, info.size, info.md5, info.write_callback, info.callback, info.error_callback);
     }
 
-    private static void OnDonwloadFileError(RequestState state)
+    private static void OnDownloadFileError(RequestState state)
     {
         CloseFileTemp();
 
