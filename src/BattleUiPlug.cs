@@ -41,11 +41,11 @@ public class BattleUiPlug : MonoBehaviour
                 if (!prefabName.EndsWith (".prefab"))
                 {
                     // Adds the suffix only when missing, e.g. "Hud" becomes "Hud.prefab".
-                    prefabName = prefabName.Insert (prefabName.Length, ".prefab");
+                    prefabName += ".prefab";
                 }
                 // This script does not load the prefab; the added component gets
                 // "BattleUiPlugLoad" with the anchor and file name as parameters.
-                GTParamComponent paramComponent = this.transform.gameObject.AddComponent<GTParamComponent> ();
+                GTParamComponent paramComponent = gameObject.AddComponent<GTParamComponent> ();
                 paramComponent.m_ComponentName = "BattleUiPlugLoad";
                 GameObject[] objParams = new GameObject[]{ BelongAnChor };
                 string[] strParams = new string[]{ prefabName };

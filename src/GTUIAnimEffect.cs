@@ -24,18 +24,18 @@ public class GTUIAnimEffect : MonoBehaviour {
     private Animation m_Animation;
     private float m_CurrentTime = -1;
 	void Start () {
-        string rn;
+        string receiverName;
         if(m_Receiver == null)
         {            
-            rn = "null";
+            receiverName = "null";
             GTDebug.LogWarning("UIAnimEffect init warning!receiver is null!object name="+name);
         }
         else
         {
-            rn = m_Receiver.name;
+            receiverName = m_Receiver.name;
         }
         if(m_Clip == null) {
-            GTDebug.LogError("UIAnimEffect init error!clip is null!object name=" + name + ",receiver Name=" + rn);
+            GTDebug.LogError("UIAnimEffect init error!clip is null!object name=" + name + ",receiver Name=" + receiverName);
         }
         notifyMessage(new Event(EventId.Ready , this));
     }

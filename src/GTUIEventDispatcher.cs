@@ -36,18 +36,18 @@ public class GTUIEventDispatcher : MonoBehaviour {
         m_event.self = this;
     }
 
-    public void clone(GTUIEventDispatcher sour) {
-        onClick = sour.onClick;
-        onPress = sour.onPress;
-        onDrag = sour.onDrag;
-        onDragEnd = sour.onDragEnd;
-        target = sour.target;
+    public void clone(GTUIEventDispatcher source) {
+        onClick = source.onClick;
+        onPress = source.onPress;
+        onDrag = source.onDrag;
+        onDragEnd = source.onDragEnd;
+        target = source.target;
         m_event = new Event();
-        m_event.sender = sour.m_event.sender;
-        receiver = sour.receiver;
-        m_ClickEventListener = new List<EventCallback>(sour.m_ClickEventListener);
-        m_DragEventListener = new List<EventCallback>(sour.m_DragEventListener);
-        m_PressEventListener = new List<EventCallback>(sour.m_PressEventListener);
+        m_event.sender = source.m_event.sender;
+        receiver = source.receiver;
+        m_ClickEventListener = new List<EventCallback>(source.m_ClickEventListener);
+        m_DragEventListener = new List<EventCallback>(source.m_DragEventListener);
+        m_PressEventListener = new List<EventCallback>(source.m_PressEventListener);
         m_event.self = this;
     }
 
@@ -101,10 +101,10 @@ public class GTUIEventDispatcher : MonoBehaviour {
             }
             if (m_ClickEventListener.Count > 0)
             {
-                List<EventCallback> tmpp = new List<EventCallback>(m_ClickEventListener);
-                for (int i = 0; i != tmpp.Count; i++)
+                List<EventCallback> listeners = new List<EventCallback>(m_ClickEventListener);
+                for (int i = 0; i != listeners.Count; i++)
                 {
-                    tmpp[i](m_event);
+                    listeners[i](m_event);
                 }
             }
             
@@ -146,10 +146,10 @@ public class GTUIEventDispatcher : MonoBehaviour {
             }
             if (m_PressEventListener.Count > 0)
             {
-                List<EventCallback> tmpp = new List<EventCallback>(m_PressEventListener);
-                for (int i = 0; i != tmpp.Count; i++)
+                List<EventCallback> listeners = new List<EventCallback>(m_PressEventListener);
+                for (int i = 0; i != listeners.Count; i++)
                 {
-                    tmpp[i](m_event);
+                    listeners[i](m_event);
                 }
             }
             
@@ -175,10 +175,10 @@ public class GTUIEventDispatcher : MonoBehaviour {
             
             if (m_DragEventListener.Count > 0)
             {
-                List<EventCallback> tmpp = new List<EventCallback>(m_DragEventListener);
-                for (int i = 0; i != tmpp.Count; i++)
+                List<EventCallback> listeners = new List<EventCallback>(m_DragEventListener);
+                for (int i = 0; i != listeners.Count; i++)
                 {
-                    tmpp[i](m_event);
+                    listeners[i](m_event);
                 }
             }
         }

@@ -34,7 +34,7 @@ public class GTUIManagerBase {
     public static float GetBGScale() {
         if (GTLauncher.IsVRMode())
         {	
-            return ((float)Screen.height) * GetScreenScale() / 768;
+            return Screen.height * GetScreenScale() / m_win_h_max;
         }
         return 1;
     }
