@@ -12,7 +12,7 @@ public class AppFlyerInterface
     {
     }
 
-    private static void initListner()
+    private static void initListener()
     {
     }
 

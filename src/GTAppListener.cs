@@ -7,7 +7,7 @@ using System.Collections.Generic;
 /// </summary>
 public class GTAppListener
 {
-    private static GTAppListener _getInstance;
+    private static GTAppListener _instance;
 
     public List<ZSTransaction> transaction_list = new List<ZSTransaction>();
     
@@ -16,46 +16,46 @@ public class GTAppListener
     /// </summary>
     public static GTAppListener getInstance()
     {
-        if (_getInstance == null)
+        if (_instance == null)
         {
             GTDebug.LogError("GTAppListener::getInstance instans is null!");
         }
-        return _getInstance;
+        return _instance;
     }
     
 	public static void create()
     {
-        if (_getInstance != null)
+        if (_instance != null)
         {
             // Releases the old instance first so it unsubscribes and no purchase is recorded
             // twice.
             release();
         }
-        _getInstance = new GTAppListener();
+        _instance = new GTAppListener();
     }
     
     public static void release()
     {
-        if (_getInstance != null)
+        if (_instance != null)
         {
-            _getInstance.destroy ();
-            _getInstance = null;
+            _instance.destroy ();
+            _instance = null;
         }
     }
     
 	public GTAppListener()
     {
-        ZSChannelListener.productPurchaseSuccessEvent += productPurchaseAwaitingConfirmationEvent;
+        ZSChannelListener.productPurchaseSuccessEvent += onProductPurchaseSuccess;
     }
 	
     public void destroy()
     {
         // Must run before dropping the instance, or the static event keeps it alive and still
         // adding transactions.
-        ZSChannelListener.productPurchaseSuccessEvent -= productPurchaseAwaitingConfirmationEvent;
+        ZSChannelListener.productPurchaseSuccessEvent -= onProductPurchaseSuccess;
     }
     
-    private void productPurchaseAwaitingConfirmationEvent(ZSTransaction transaction)
+    private void onProductPurchaseSuccess(ZSTransaction transaction)
     {
         transaction_list.Add(transaction);
     }

@@ -6,8 +6,7 @@ public class GTResourceManagerBase {
     
     public static string GetExtPath()
     {
-    	string ret = null;        
-        ret = Application.persistentDataPath;
+    	string ret = Application.persistentDataPath;
 
 		if(!string.IsNullOrEmpty(ret))
 		{			
@@ -22,9 +21,7 @@ public class GTResourceManagerBase {
     }
 
     public static string GetDataPath() {
-    	string ret = null;
-        ret = Application.streamingAssetsPath;
-        return ret;
+        return Application.streamingAssetsPath;
     }
 	
 	public static string GetPlatformFolderForAssetBundles(RuntimePlatform platform)

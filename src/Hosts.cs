@@ -4,7 +4,7 @@ public class Hosts
 {
     private static string s_DefaultHost = string.Empty;
     private static string s_TmpAccountServer = string.Empty;
-    private static string s_TmpBacGroundServer = string.Empty;
+    private static string s_TmpBackGroundServer = string.Empty;
     private static string s_TmpUserActionServer = string.Empty;
     private static string s_TmpUpdateServer = string.Empty;
 
@@ -16,7 +16,7 @@ public class Hosts
     public static void setTmpHosts(string accountServer, string bgServer, string updateServer, string actionServer)
     {
         s_TmpAccountServer = accountServer;
-        s_TmpBacGroundServer = bgServer;
+        s_TmpBackGroundServer = bgServer;
         s_TmpUpdateServer = updateServer;
         s_TmpUserActionServer = actionServer;
     }
@@ -38,9 +38,9 @@ public class Hosts
         get
         {
             return string.IsNullOrEmpty(s_DefaultHost)
-                ? string.IsNullOrEmpty(s_TmpBacGroundServer)
+                ? string.IsNullOrEmpty(s_TmpBackGroundServer)
                     ? ZSInterface.Dispatch(ZSInterface.SdkFuncID.PanGetBGServer, new string[0]) as string
-                    : s_TmpBacGroundServer
+                    : s_TmpBackGroundServer
                 : s_DefaultHost;
         }
     }

@@ -37,8 +37,7 @@ public static class LODSetting
             return;
         }
 
-        bool flag = (lodLevel >= 2);
-        var shadowMode = flag ? UnityEngine.Rendering.ShadowCastingMode.Off : UnityEngine.Rendering.ShadowCastingMode.On;
+        var shadowMode = (lodLevel >= 2) ? UnityEngine.Rendering.ShadowCastingMode.Off : UnityEngine.Rendering.ShadowCastingMode.On;
         if(renderer.shadowCastingMode != shadowMode)
         {
             renderer.shadowCastingMode = shadowMode;
