@@ -733,7 +733,6 @@ public class GTLogoAndUpdater : MonoBehaviour
         UpdateProgress(100);
         UpdateLabel(string.Empty);
 
-        ExtractFilesTime = Time.realtimeSinceStartup - time;
         UserActionUploader.uploadAction(UserActionUploader.Action.ExtractEnd);
     }
 
